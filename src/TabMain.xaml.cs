@@ -1,5 +1,3 @@
-using Android.OS;
-using Plugin.MtAdmob;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
