@@ -307,7 +307,7 @@ namespace TALBEZO
                     if (!string.IsNullOrEmpty(stringDescriptografada))
                     {
                         var docName = documentoEncriptografar.Arquivo.FileName.Replace("TALBEZOFileDecrypted.", "");
-                        docName = docName.Replace("TALBEZOFileEncrypted.", "").Replace("TALBEZOFileDecrypted.", "").Replace(documentoEncriptografar.extension, "");
+                        docName = docName.Replace("TALBEZOFileEncrypted.", "").Replace("TALBEZOFileDecrypted.", "").Replace(documentoEncriptografar.extension.ToLower(), "");
 
                         docName = string.Format("TALBEZOFileEncrypted.{0}.txt", docName);
                         var _saveFilePath = Path.Combine(FileSystem.CacheDirectory, docName);
@@ -318,7 +318,7 @@ namespace TALBEZO
 
                         using (StreamWriter sw = new StreamWriter(_saveFilePath, false))
                         {
-                            sw.WriteLine(stringDescriptografada);
+                            sw.Write(stringDescriptografada);
                         }
                         if (File.Exists(_saveFilePath))
                         {
@@ -421,7 +421,7 @@ namespace TALBEZO
                                                                                 textoCriptoDoArquivo);
 
                     string docName = documentoEncriptografar.Arquivo.FileName.Replace("TALBEZOFileDecrypted.", "");
-                    docName = docName.Replace("TALBEZOFileEncrypted.", "").Replace("TALBEZOFileDecrypted.", "").Replace(documentoEncriptografar.extension, "");
+                    docName = docName.Replace("TALBEZOFileEncrypted.", "").Replace("TALBEZOFileDecrypted.", "").Replace(documentoEncriptografar.extension.ToLower(), "");
 
                     docName = string.Format("TALBEZOFileEncrypted.{0}.txt", docName);
                     var _saveFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), docName);

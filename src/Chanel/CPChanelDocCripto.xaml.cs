@@ -161,10 +161,10 @@ namespace TALBEZO.Chanel
                     var modal = new ModalPopUp(5, "Encrypting file...", documento);
                     await PopupNavigation.Instance.PushAsync(modal, true);
 
-                    // A new subscription is added on every encrypt tap without unsubscribing, so
-                    // repeated taps can run this callback more than once per message.
+                    // The handler removes itself, so each encrypt tap handles one answer.
                     MessagingCenter.Subscribe<ModalPopUp, DocumentoEncriptar>(this, "Hi", async (sender2, documentoVolta) =>
                     {
+                        MessagingCenter.Unsubscribe<ModalPopUp, DocumentoEncriptar>(this, "Hi");
                         if (!documentoVolta.Erro)
                         {
                             documento = documentoVolta;
@@ -190,6 +190,7 @@ namespace TALBEZO.Chanel
 
                     MessagingCenter.Subscribe<ModalPopUp, DocumentoEncriptar>(this, "Hi", async (sender2, documentoVolta) =>
                     {
+                        MessagingCenter.Unsubscribe<ModalPopUp, DocumentoEncriptar>(this, "Hi");
 
                         if (!documentoVolta.Erro)
                         {

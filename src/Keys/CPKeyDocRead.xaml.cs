@@ -158,10 +158,11 @@ namespace TALBEZO.Keys {
                     ModalPopUp modal = new ModalPopUp (7, "Decrypting file...", documento);
                     await PopupNavigation.Instance.PushAsync (modal);
 
-                    // The popup reports back through the "Hi" message. Each press that gets this
-                    // far adds another handler on this page, and they are never removed.
+                    // The popup reports back through the "Hi" message; the handler removes itself so
+                    // each press handles one answer.
                     MessagingCenter.Subscribe<ModalPopUp, DocumentoEncriptar>
                     (this, "Hi", async (sender2, documentoVolta) => {
+                        MessagingCenter.Unsubscribe<ModalPopUp, DocumentoEncriptar> (this, "Hi");
                         // On error the document is reset and the path is cleared, so the next
                         // press asks for a file again.
                         if (!documentoVolta.Erro) {
