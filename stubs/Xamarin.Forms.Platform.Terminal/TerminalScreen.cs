@@ -196,8 +196,9 @@ namespace Xamarin.Forms
                     break;
                 case "row":
                     var list = Visible(ScreenPage).Select(v => v.element).OfType<ListView>().FirstOrDefault();
-                    if (list != null && int.TryParse(Arg(1), out var n) && n >= 1 && n <= Rows(list).Count)
-                        list.NotifyRowTapped(n - 1, Rows(list)[n - 1]);
+                    var rows = list == null ? new List<Cell>() : Rows(list);
+                    if (int.TryParse(Arg(1), out var n) && n >= 1 && n <= rows.Count)
+                        list.NotifyRowTapped(n - 1, rows[n - 1]);
                     else
                         Console.Out.WriteLine($"No row {Arg(1)} here.");
                     break;

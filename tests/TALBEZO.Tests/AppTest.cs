@@ -23,10 +23,10 @@ namespace TALBEZO.Tests
             Assert.Equal("talbezo-tests", Path.GetFileName(Home));
             // Mono keeps its key store (.config) open for the whole process: everything else goes.
             foreach (var entry in new DirectoryInfo(Directory.CreateDirectory(Home).FullName).GetFileSystemInfos())
-                if (entry.Name != ".config")
-                    (entry as DirectoryInfo)?.Delete(true);
-            foreach (var file in Directory.GetFiles(Home))
-                File.Delete(file);
+                if (entry is DirectoryInfo folder && folder.Name != ".config")
+                    folder.Delete(true);
+                else if (entry is FileInfo file)
+                    file.Delete();
             PopupNavigation.Instance.PopAllAsync();
             Xamarin.Essentials.Clipboard.SetTextAsync(null);
         }
