@@ -81,13 +81,15 @@ namespace TALBEZO
             c = c.Replace("&", "");
             c = c.Replace("*", "");
             c = c.Replace("%", "");
-            c = String.Format("{0}{1}" ,CONTAINER_NAME, Model);
+            c = String.Format("{0}{1}" ,c, Model);
             if (bd.GetKeybyName(CONTAINER_NAME) != null)
             {
                 return false;
             }
 
-            CspParameters cspParams = new CspParameters(2048); 
+            // Type 1 (PROV_RSA_FULL) is the type of the provider named below; the key keeps the
+            // default 1024 bits, which the text page's 117-byte limit rests on.
+            CspParameters cspParams = new CspParameters(1); 
             cspParams.ProviderName = "Microsoft Strong Cryptographic Provider"; 
             cspParams.KeyContainerName = c; 
             
@@ -138,7 +140,8 @@ namespace TALBEZO
 
             StringWriter stringWriter = new StringWriter();
             XmlSerializer serializer = new XmlSerializer(typeof(RSAParameters));
-            serializer.Serialize(stringWriter,keyString);
+            RSA.FromXmlString(keyString);
+            serializer.Serialize(stringWriter,RSA.ExportParameters(!RSA.PublicOnly));
 
             return keyString = stringWriter.ToString();
         }

@@ -167,7 +167,7 @@ namespace TALBEZO
                     // extension ".jpg" becomes "TALBEZOFileEncrypted.photo.txt". Replace removes every
                     // occurrence, not just the suffix.
                     string docName = documentoEncriptografar.Arquivo.FileName.Replace("TALBEZOFileDecrypted.", "");
-                    docName = docName.Replace("TALBEZOFileEncrypted.", "").Replace("TALBEZOFileDecrypted.", "").Replace(documentoEncriptografar.extension.ToLower(), "");
+                    docName = docName.Replace("TALBEZOFileEncrypted.", "").Replace("TALBEZOFileDecrypted.", "").Replace(documentoEncriptografar.extension.ToLower(), "").Replace(documentoEncriptografar.extension, "");
 
                     docName = string.Format("TALBEZOFileEncrypted.{0}.txt", docName);
                     var _saveFilePath = Path.Combine(FileSystem.CacheDirectory, docName);
@@ -302,14 +302,14 @@ namespace TALBEZO
                         return;
                     }
 
-                    // Decrypted text is saved under an "TALBEZOFileEncrypted." name in the cache
-                    // folder, the same name pattern the encrypt methods use.
+                    // Decrypted text is saved under a "TALBEZOFileDecrypted." name in the cache
+                    // folder, the same name pattern AES.DecryptFile uses.
                     if (!string.IsNullOrEmpty(stringDescriptografada))
                     {
                         var docName = documentoEncriptografar.Arquivo.FileName.Replace("TALBEZOFileDecrypted.", "");
-                        docName = docName.Replace("TALBEZOFileEncrypted.", "").Replace("TALBEZOFileDecrypted.", "").Replace(documentoEncriptografar.extension.ToLower(), "");
+                        docName = docName.Replace("TALBEZOFileEncrypted.", "").Replace("TALBEZOFileDecrypted.", "").Replace(documentoEncriptografar.extension.ToLower(), "").Replace(documentoEncriptografar.extension, "");
 
-                        docName = string.Format("TALBEZOFileEncrypted.{0}.txt", docName);
+                        docName = string.Format("TALBEZOFileDecrypted.{0}.txt", docName);
                         var _saveFilePath = Path.Combine(FileSystem.CacheDirectory, docName);
                         if (File.Exists(_saveFilePath))
                         {
@@ -404,13 +404,23 @@ namespace TALBEZO
                     // replaced by the output path on success or cleared by the error path.
                     documentoEncriptografar.resultFile = path;
 
-                    // There is no empty-result check here, unlike CriptografarArquivo, so an empty
-                    // cipher or wrapped password still gets written.
                     string textoCriptoDoArquivo = AES.Encrypt(File.ReadAllText(documentoEncriptografar.resultFile), documentoEncriptografar.AESPassword);
+
+                    if (string.IsNullOrEmpty(textoCriptoDoArquivo))
+                    {
+                        ErroCriptografarDocumento(documentoEncriptografar, string.Empty);
+                        return;
+                    }
 
                     Encriptador encriptador = new Encriptador();
                     Encriptador.Cripto cripto = encriptador.Criptografar(documentoEncriptografar.AESPassword,
                                                                                        documentoEncriptografar.Channel);
+
+                    if (string.IsNullOrEmpty(cripto.textoCripto))
+                    {
+                        ErroCriptografarDocumento(documentoEncriptografar, string.Empty);
+                        return;
+                    }
                     //TEXTO CRIPTOGRAFADO DA EXTENSÃO DO ARQUIVO
                     //CHAVE NORMAL(SENHA)
                     //TEXTO CRIPTOGRAFADO
@@ -421,7 +431,7 @@ namespace TALBEZO
                                                                                 textoCriptoDoArquivo);
 
                     string docName = documentoEncriptografar.Arquivo.FileName.Replace("TALBEZOFileDecrypted.", "");
-                    docName = docName.Replace("TALBEZOFileEncrypted.", "").Replace("TALBEZOFileDecrypted.", "").Replace(documentoEncriptografar.extension.ToLower(), "");
+                    docName = docName.Replace("TALBEZOFileEncrypted.", "").Replace("TALBEZOFileDecrypted.", "").Replace(documentoEncriptografar.extension.ToLower(), "").Replace(documentoEncriptografar.extension, "");
 
                     docName = string.Format("TALBEZOFileEncrypted.{0}.txt", docName);
                     var _saveFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), docName);
@@ -436,6 +446,7 @@ namespace TALBEZO
                     }
                     if (File.Exists(_saveFilePath))
                     {
+                        File.Delete(path);
                         documentoEncriptografar.Image = false;
                         documentoEncriptografar.resultFile = _saveFilePath;
                         documentoEncriptografar.Erro = false;
@@ -569,8 +580,8 @@ namespace TALBEZO
 
         /// <summary>
         /// A missing stored password gives null, which differs from any non-null input and so sets
-        /// badPassword. The finally block sends the result even after an exception, which then
-        /// carries the previous value, but the popup is not closed here.
+        /// badPassword. An exception counts as a bad password; the finally block sends the result,
+        /// but the popup is not closed here.
         /// </summary>
         private async void ChecarSenha(string senha)
         {
@@ -591,6 +602,7 @@ namespace TALBEZO
             catch (Exception e)
             {
                 System.Console.WriteLine(e.Message);
+                this.badPassword = true;
             }
             finally
             {
@@ -622,6 +634,7 @@ namespace TALBEZO
             catch (Exception e)
             {
                 System.Console.WriteLine(e.Message);
+                this.badPassword = true;
             }
             finally
             {

@@ -88,10 +88,11 @@ namespace TALBEZO
 
                 // The popup reports its outcome by sending "Hi" with a bool that is true when the
                 // current password was wrong; unsubscribing first keeps a later tap from handling
-                // the same message twice.
+                // the same message twice. The handler closes the popup once the answer is in.
                 MessagingCenter.Subscribe<ModalPopUp, bool>(this, "Hi", async (sender2, badPassword) =>
                 {
                     MessagingCenter.Unsubscribe<ModalPopUp, bool>(this, "Hi");
+                    await PopupNavigation.Instance.PopAllAsync();
 
                     if (!badPassword)
                     {
@@ -119,11 +120,6 @@ namespace TALBEZO
                 btnPassNew.IsEnabled = true;
 
                 espera.IsRunning = false;
-
-                // This runs as soon as the subscription is registered, not when the popup reports
-                // back, so the button is re-enabled and every popup is closed right after being
-                // shown.
-                await PopupNavigation.Instance.PopAllAsync();
             }
         }
 
