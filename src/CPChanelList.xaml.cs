@@ -174,7 +174,7 @@ namespace TALBEZO
                 // even if an earlier fade stopped partway.
                 stack.Opacity = 0;
                 await stack.FadeTo(1, 500);
-                LV1.ScrollTo((ViewCell)sender, ScrollToPosition.MakeVisible, true);
+                LV1.ScrollTo(((ViewCell)sender).BindingContext, ScrollToPosition.MakeVisible, true);
             }
 
             ((ViewCell)sender).ForceUpdateSize();

@@ -188,7 +188,7 @@ namespace TALBEZO
                 // fully transparent to fully opaque over 500 ms.
                 stack.Opacity = 0;
                 await stack.FadeTo(1, 500);
-                LV1.ScrollTo((ViewCell)sender, ScrollToPosition.MakeVisible, true);
+                LV1.ScrollTo(((ViewCell)sender).BindingContext, ScrollToPosition.MakeVisible, true);
             }
 
             ((ViewCell)sender).ForceUpdateSize(); //força a alteração do tamanho do objeto para organizar a lista

@@ -88,6 +88,7 @@ namespace TALBEZO.Chanel
 
             // Start from a fresh document so a cancelled pick leaves Arquivo null and Encrypt
             // reports "Select a file!".
+            documento.DocStream?.Dispose();
             documento = new DocumentoEncriptar();
             txtFilePath.Text = String.Empty;
 
@@ -102,7 +103,7 @@ namespace TALBEZO.Chanel
                     return;
                 }
 
-                // A pick with no FilePath leaves the button disabled and the document empty.
+                // A pick with no FilePath leaves the document empty and the button enabled.
                 if (!string.IsNullOrEmpty(fileData.FilePath))
                 {
                     txtFilePath.Text = fileData.FileName;
@@ -119,6 +120,10 @@ namespace TALBEZO.Chanel
 
                     btnfileSelect.IsEnabled = true;
 
+                }
+                else
+                {
+                    btnfileSelect.IsEnabled = true;
                 }
             }
             catch (Exception ex)
@@ -145,9 +150,12 @@ namespace TALBEZO.Chanel
                 }
 
                 // An existing result blocks a second encryption of the same selection; picking a
-                // file again resets resultFile.
+                // file again resets resultFile. Nothing covers the page, so the flag is re-armed.
                 if (!String.IsNullOrEmpty(documento.resultFile))
+                {
+                    apagarArquivo = true;
                     return;
+                }
 
                 await stackResult.FadeTo(0, 200);
                 stackResult.IsVisible = false;
@@ -165,6 +173,8 @@ namespace TALBEZO.Chanel
                     MessagingCenter.Subscribe<ModalPopUp, DocumentoEncriptar>(this, "Hi", async (sender2, documentoVolta) =>
                     {
                         MessagingCenter.Unsubscribe<ModalPopUp, DocumentoEncriptar>(this, "Hi");
+                        // The popup lies over the page without hiding it, so the flag is re-armed here.
+                        apagarArquivo = true;
                         if (!documentoVolta.Erro)
                         {
                             documento = documentoVolta;
@@ -191,6 +201,8 @@ namespace TALBEZO.Chanel
                     MessagingCenter.Subscribe<ModalPopUp, DocumentoEncriptar>(this, "Hi", async (sender2, documentoVolta) =>
                     {
                         MessagingCenter.Unsubscribe<ModalPopUp, DocumentoEncriptar>(this, "Hi");
+                        // The popup lies over the page without hiding it, so the flag is re-armed here.
+                        apagarArquivo = true;
 
                         if (!documentoVolta.Erro)
                         {
@@ -248,6 +260,7 @@ namespace TALBEZO.Chanel
             catch (Exception ex)
             {
                 Console.Write(ex.Message);
+                DependencyService.Get<IToast>().Show("File error, try again!");
             }
         }
 

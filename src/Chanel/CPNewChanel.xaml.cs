@@ -30,7 +30,7 @@ namespace TALBEZO.Chanel
 
         async void CreateNewChannel(string channelReceived, string channelName)
         {
-            btnNewChanel.IsEnabled = true;
+            btnNewChanel.IsEnabled = false;
 
             ModalPopUp modalPopUp = new ModalPopUp(4, "Creating Contact Key...", channelReceived, channelName);
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(modalPopUp);

@@ -82,6 +82,7 @@ namespace TALBEZO.Keys {
                     documento.resultFile = string.Empty;
                 }
             }
+            documento.DocStream?.Dispose ();
             documento = new DocumentoEncriptar ();
 
 
@@ -90,7 +91,7 @@ namespace TALBEZO.Keys {
                 var file = await CrossFilePicker.Current.PickFile ();
 
                 // A null result means the picker was cancelled. An empty FilePath is also ignored,
-                // leaving the previous state cleared.
+                // leaving the previous state cleared and the button enabled.
                 if (file == null) {
                     btnfileSelect.IsEnabled = true;
                     return;
@@ -116,6 +117,8 @@ namespace TALBEZO.Keys {
                             txtFilePath.Placeholder = "Wrong file format! .txt only";
                             btnfileSelect.IsEnabled = true;
                         }
+                    } else {
+                        btnfileSelect.IsEnabled = true;
                     }
                 }
             } catch (Exception ex) {
@@ -141,8 +144,9 @@ namespace TALBEZO.Keys {
                 #endregion
 
                 // A result already exists for this document, so decrypting again is ignored until
-                // a new file is picked.
+                // a new file is picked; nothing covers the page, so leaving it deletes the result.
                 if (!string.IsNullOrEmpty (documento.resultFile)) {
+                    apagarArquivo = true;
                     return;
                 }
 
@@ -163,6 +167,8 @@ namespace TALBEZO.Keys {
                     MessagingCenter.Subscribe<ModalPopUp, DocumentoEncriptar>
                     (this, "Hi", async (sender2, documentoVolta) => {
                         MessagingCenter.Unsubscribe<ModalPopUp, DocumentoEncriptar> (this, "Hi");
+                        // The popup lies over the page without hiding it, so the flag is re-armed here.
+                        apagarArquivo = true;
                         // On error the document is reset and the path is cleared, so the next
                         // press asks for a file again.
                         if (!documentoVolta.Erro) {
@@ -231,8 +237,9 @@ namespace TALBEZO.Keys {
         /// <summary>
         /// The decrypted file is deleted only when apagarArquivo is still true. Every button
         /// handler clears it, so the first disappearance after any button press keeps the file and
-        /// re-arms the flag. This lets the picker, the popup, the viewer or the share sheet cover
-        /// the page without losing the result.
+        /// re-arms the flag; the popup's answer and a repeated decrypt press re-arm it too. This
+        /// lets the picker, the popup, the viewer or the share sheet cover the page without losing
+        /// the result.
         /// </summary>
         protected override void OnDisappearing () {
             if (apagarArquivo) {

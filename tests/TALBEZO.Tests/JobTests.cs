@@ -29,6 +29,10 @@ namespace TALBEZO.Tests
             Assert.Contains("Entry txtPass: (Wrong password!)", screens[3]);
             Assert.Contains("[toast] Good to go!", screens[5]);
             Assert.Contains("Tabs: [Decrypt]  Encrypt", screens[5]);
+
+            // A stored password that can't be read unlocks nothing.
+            File.WriteAllText(Path.Combine(Home, ".securestorage"), "garbled\n");
+            Assert.Contains("[toast] Wrong password!", Run("type txtPass qqqqqq", "tap btnPassCheck")[2]);
         }
 
         [Fact]
@@ -99,21 +103,32 @@ namespace TALBEZO.Tests
             var photo = Path.Combine(inputs, "photo.png");
             var bytes = Enumerable.Range(0, 3000).Select(i => (byte)(i * 7)).ToArray();
             File.WriteAllBytes(photo, bytes);
+            var encryptedNotes = Path.Combine(Home, "TALBEZOFileEncrypted.notes.txt");
+
+            // Leaving the page deletes its output; the plain scratch copy is gone already.
+            Run(Unlock, "tab Encrypt", "row 1", "tap 1 btnDocumentEcripted", "tap btnfileSelect", notes, "tap btnTradutor", "back");
+            Assert.False(File.Exists(Path.Combine(Home, "PARTIAL.txt")));
+            Assert.False(File.Exists(encryptedNotes));
 
             var screens = Run(Unlock, "tab Encrypt", "row 1", "tap 1 btnDocumentEcripted",
                 "tap btnfileSelect", notes, "tap btnTradutor", "tap btnfileSelect", photo, "tap btnTradutor", "tap btnShare",
                 "tab Decrypt", "row 1", "tap 1 btnDocumentDecripted", "tap btnfileSelect", photo,
-                "tap btnfileSelect", Path.Combine(Home, "TALBEZOFileEncrypted.notes.txt"), "tap btnTradutor", "tap btnFileView",
+                "tap btnfileSelect", encryptedNotes, "tap btnTradutor", "tap btnFileView",
                 "tap btnfileSelect", Path.Combine(Home, ".cache", "TALBEZOFileEncrypted.photo.txt"), "tap btnTradutor",
                 "tap btnFileView", "tap btnShare");
 
             Assert.Contains($"[share] Share Encrypted File: {Home}/.cache/TALBEZOFileEncrypted.photo.txt", screens[10]);
             Assert.Contains("Entry txtFilePath: (Wrong file format! .txt only)", screens[14]);
-            Assert.Contains($"[view] {Home}/.cache/TALBEZOFileEncrypted.notes.txt (18 bytes)\nline one\nline two\n", screens[17]);
+            Assert.Contains($"[view] {Home}/.cache/TALBEZOFileDecrypted.notes.txt (18 bytes)\nline one\nline two\n", screens[17]);
             var decrypted = Path.Combine(Home, ".cache", "TALBEZOFileDecrypted.photo.png");
             Assert.Contains($"[view] {decrypted} (3000 bytes)", screens[20]);
             Assert.Contains($"[share] Share Encrypted File: {decrypted}", screens[21]);
             Assert.Equal(bytes, File.ReadAllBytes(decrypted));
+
+            // A second press keeps nothing back from leaving the page, which deletes the result.
+            Run(Unlock, "row 1", "tap 1 btnDocumentDecripted", "tap btnfileSelect", Path.Combine(Home, ".cache", "TALBEZOFileEncrypted.photo.txt"),
+                "tap btnTradutor", "tap btnTradutor", "back");
+            Assert.False(File.Exists(decrypted));
         }
 
         [Fact]
