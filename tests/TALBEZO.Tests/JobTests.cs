@@ -104,6 +104,7 @@ namespace TALBEZO.Tests
             var bytes = Enumerable.Range(0, 3000).Select(i => (byte)(i * 7)).ToArray();
             File.WriteAllBytes(photo, bytes);
             var encryptedNotes = Path.Combine(Home, "TALBEZOFileEncrypted.notes.txt");
+            var encryptedPhoto = Path.Combine(Home, ".cache", "TALBEZOFileEncrypted.photo.txt");
 
             // Leaving the page deletes its output; the plain scratch copy is gone already.
             Run(Unlock, "tab Encrypt", "row 1", "tap 1 btnDocumentEcripted", "tap btnfileSelect", notes, "tap btnTradutor", "back");
@@ -114,10 +115,10 @@ namespace TALBEZO.Tests
                 "tap btnfileSelect", notes, "tap btnTradutor", "tap btnfileSelect", photo, "tap btnTradutor", "tap btnShare",
                 "tab Decrypt", "row 1", "tap 1 btnDocumentDecripted", "tap btnfileSelect", photo,
                 "tap btnfileSelect", encryptedNotes, "tap btnTradutor", "tap btnFileView",
-                "tap btnfileSelect", Path.Combine(Home, ".cache", "TALBEZOFileEncrypted.photo.txt"), "tap btnTradutor",
+                "tap btnfileSelect", encryptedPhoto, "tap btnTradutor",
                 "tap btnFileView", "tap btnShare");
 
-            Assert.Contains($"[share] Share Encrypted File: {Home}/.cache/TALBEZOFileEncrypted.photo.txt", screens[10]);
+            Assert.Contains($"[share] Share Encrypted File: {encryptedPhoto}", screens[10]);
             Assert.Contains("Entry txtFilePath: (Wrong file format! .txt only)", screens[14]);
             Assert.Contains($"[view] {Home}/.cache/TALBEZOFileDecrypted.notes.txt (18 bytes)\nline one\nline two\n", screens[17]);
             var decrypted = Path.Combine(Home, ".cache", "TALBEZOFileDecrypted.photo.png");
@@ -126,7 +127,7 @@ namespace TALBEZO.Tests
             Assert.Equal(bytes, File.ReadAllBytes(decrypted));
 
             // A second press keeps nothing back from leaving the page, which deletes the result.
-            Run(Unlock, "row 1", "tap 1 btnDocumentDecripted", "tap btnfileSelect", Path.Combine(Home, ".cache", "TALBEZOFileEncrypted.photo.txt"),
+            Run(Unlock, "row 1", "tap 1 btnDocumentDecripted", "tap btnfileSelect", encryptedPhoto,
                 "tap btnTradutor", "tap btnTradutor", "back");
             Assert.False(File.Exists(decrypted));
         }
