@@ -132,8 +132,8 @@ namespace TALBEZO
                 // The row is removed from the bound collection as well as from the database, so
                 // the list updates without a reload.
                 listaChanels.Remove(chanel);
-                AcessoBanco dd = new AcessoBanco();
-                dd.DeleteChanel(chanel);
+                AcessoBanco banco = new AcessoBanco();
+                banco.DeleteChanel(chanel);
 
 
             }

@@ -487,9 +487,9 @@ namespace TALBEZO
                     await Task.Delay(100);
                     // Loading the XML checks that the key parses; a key holding private parts is
                     // refused so a contact's private key is never saved.
-                    System.Security.Cryptography.RSACryptoServiceProvider privatekey = new System.Security.Cryptography.RSACryptoServiceProvider();
-                    privatekey.FromXmlString(Encriptador.Base64Decode(chanel.PK));
-                    if (!privatekey.PublicOnly)
+                    System.Security.Cryptography.RSACryptoServiceProvider contactKey = new System.Security.Cryptography.RSACryptoServiceProvider();
+                    contactKey.FromXmlString(Encriptador.Base64Decode(chanel.PK));
+                    if (!contactKey.PublicOnly)
                     {
                         channelCreated.Erro = "This is an invalid Contact Key! Try again.";
                         channelCreated.Created = false;

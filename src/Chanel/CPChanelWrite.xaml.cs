@@ -81,42 +81,42 @@ namespace TALBEZO.Chanel
             // Encoding.Unicode is UTF-16, so every char costs 2 bytes and surrogate pairs cost 4.
             // Typing "hello" shows 10 of 117. Text read as null in the handler would make GetBytes
             // throw.
-            int num = Encoding.Unicode.GetBytes(txtPlainText.Text).Count();
+            int byteCount = Encoding.Unicode.GetBytes(txtPlainText.Text).Count();
 
             // Any edit clears the old ciphertext, so the result never goes with text that was
             // changed after encrypting.
             txtEncrypetedText.Text = string.Empty;
-            lblLenght.Text = string.Format("{0} of {1} bytes permitted.", num, 117);
+            lblLenght.Text = string.Format("{0} of {1} bytes permitted.", byteCount, 117);
 
             // The Opacity check keeps the 2-second fade-in from restarting on every keystroke
             // while the button is already showing.
-            if (num > 0 && btnClear.Opacity == 0)
+            if (byteCount > 0 && btnClear.Opacity == 0)
             {
                 btnClear.FadeTo(1, 2000);
             }
-            else if (num == 0)
+            else if (byteCount == 0)
             {
                 btnClear.FadeTo(0, 1000);
             }
 
             // The colour bands are 61–100 olive, 101–116 crimson, exactly 117 dark red with a
             // shake, and above 117 dark red with a warning. The values 0–60 fall to gray.
-            if (num > 60 && num <= 100)
+            if (byteCount > 60 && byteCount <= 100)
             {
                 lblLenght.TextColor = Color.FromHex("#999900");
             }
-            else if (num > 100 && num < 117)
+            else if (byteCount > 100 && byteCount < 117)
             {
                 lblLenght.TextColor = Color.FromHex("#DC143C");
             }
-            else if (num == 117)
+            else if (byteCount == 117)
             {
                 lblLenght.TextColor = Color.DarkRed;
                 Animations.ShakeAnimation(txtPlainText);
-                // Only index 1 (117) is used by the format, and num is ignored.
-                lblLenght.Text = string.Format("max of {1} achieved!", num, 117);
+                // Only index 1 (117) is used by the format, and byteCount is ignored.
+                lblLenght.Text = string.Format("max of {1} achieved!", byteCount, 117);
             }
-            else if (num > 117)
+            else if (byteCount > 117)
             {
                 lblLenght.TextColor = Color.DarkRed;
                 Animations.ShakeAnimation(txtPlainText);

@@ -55,9 +55,9 @@ namespace TALBEZO.Classes
         {
             return _conexao.Table<KeysEcryptedSM>().Where(a => a.IdKey == IdKey).FirstOrDefault();
         }
-        public KeysEcryptedSM GetKeybyName(string IdKey)
+        public KeysEcryptedSM GetKeybyName(string name)
         {
-            return _conexao.Table<KeysEcryptedSM>().Where(a => a.Name == IdKey).FirstOrDefault();
+            return _conexao.Table<KeysEcryptedSM>().Where(a => a.Name == name).FirstOrDefault();
         }
         public void InsertKey(KeysEcryptedSM Key)
         {
@@ -85,25 +85,25 @@ namespace TALBEZO.Classes
         {
             return _conexao.Table<MyChanel>().ToList();
         }
-        public MyChanel GetChanelbyID(int IdKey)
+        public MyChanel GetChanelbyID(int IdChanel)
         {
-            return _conexao.Table<MyChanel>().Where(a => a.IdChanel == IdKey).FirstOrDefault();
+            return _conexao.Table<MyChanel>().Where(a => a.IdChanel == IdChanel).FirstOrDefault();
         }
-        public MyChanel GetChanelbyName(string IdKey)
+        public MyChanel GetChanelbyName(string name)
         {
-            return _conexao.Table<MyChanel>().Where(a => a.Name == IdKey).FirstOrDefault();
+            return _conexao.Table<MyChanel>().Where(a => a.Name == name).FirstOrDefault();
         }
-        public void InsertChanel(MyChanel Key)
+        public void InsertChanel(MyChanel chanel)
         {
-            _conexao.Insert(Key);
+            _conexao.Insert(chanel);
         }
-        public void DeleteChanel(MyChanel Key)
+        public void DeleteChanel(MyChanel chanel)
         {
-            _conexao.Delete(Key);
+            _conexao.Delete(chanel);
         }
-        public void UpdateChanel(MyChanel Key)
+        public void UpdateChanel(MyChanel chanel)
         {
-            _conexao.Update(Key);
+            _conexao.Update(chanel);
         }
         public void truncateChanel()
         {
