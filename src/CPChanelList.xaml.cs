@@ -50,7 +50,6 @@ namespace TALBEZO
             // The button stays disabled until the modal page closes, so repeated taps cannot open
             // several pages.
             botao.IsEnabled = false;
-            MyChanel selectedChanel = (MyChanel)botao.CommandParameter;
 
             await Navigation.PushModalAsync(new Chanel.CPNewChanel());
             botao.IsEnabled = true;
@@ -161,7 +160,7 @@ namespace TALBEZO
             {
                 // Only one row of buttons stays open: opening a different row first hides the one
                 // opened before.
-                if(previousStack != (StackLayout)stack)
+                if(previousStack != stack)
                 {
                     previousStack.Opacity = 0;
                     previousStack.IsVisible = false;

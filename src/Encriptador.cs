@@ -143,7 +143,7 @@ namespace TALBEZO
             RSA.FromXmlString(keyString);
             serializer.Serialize(stringWriter,RSA.ExportParameters(!RSA.PublicOnly));
 
-            return keyString = stringWriter.ToString();
+            return stringWriter.ToString();
         }
         public RSAParameters DesConvertToRepress(string keyString)
         {
@@ -189,11 +189,10 @@ namespace TALBEZO
                 string privateKey = AES.Decrypt(keys.AK, password); 
                 RSA.FromXmlString(privateKey);
 
-                _cypherText = Convert.FromBase64String(cypherText);
                 byte[] plainText = RSA.Decrypt(_cypherText, false);
                 string ret = Encoding.Unicode.GetString(plainText);
 
-                Data.TextoNormal = ret.ToString();
+                Data.TextoNormal = ret;
                 Data.publicString = keys.PK;
                 Data.privateKey = keys.AK;
                 Data.textoCripto = cypherText;

@@ -30,7 +30,7 @@ namespace TALBEZO.Chanel
             Xamarin.Essentials.ExperimentalFeatures.Enable("ShareFileRequest_Experimental");
 
             chanel = chanel2;
-            lblChanelName.Text = $"{chanel.Name}";
+            lblChanelName.Text = chanel.Name;
 
             // Banner unit ids differ per platform; other platforms keep the XAML default.
             if (Device.RuntimePlatform == Device.Android)
@@ -64,7 +64,7 @@ namespace TALBEZO.Chanel
                     if (CrossMTAdmob.Current.IsInterstitialLoaded())
                     {
                         CrossMTAdmob.Current.ShowInterstitial();
-                        CrossMTAdmob.Current.OnInterstitialLoaded -= Current_OnInterstitialLoaded;;
+                        CrossMTAdmob.Current.OnInterstitialLoaded -= Current_OnInterstitialLoaded;
                         return false;
                     }
                     // Returning true keeps the timer running; false stops it after the ad is
@@ -247,7 +247,7 @@ namespace TALBEZO.Chanel
                         await Xamarin.Essentials.Share.RequestAsync(new ShareFileRequest
                         {
                             Title = "Share Encrypted File",
-                            File = new ShareFile((documento.resultFile))
+                            File = new ShareFile(documento.resultFile)
                         });
 
                     }

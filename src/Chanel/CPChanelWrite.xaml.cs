@@ -18,7 +18,7 @@ namespace TALBEZO.Chanel
             
             chanel = chanel2;
 
-            lblChanelName.Text = string.Format("{0}", chanel.Name);
+            lblChanelName.Text = chanel.Name;
 
             if (Device.RuntimePlatform == "Android")
             {

@@ -24,7 +24,7 @@ namespace TALBEZO.Keys {
             InitializeComponent ();
             key = key2;
 
-            lblKeyName.Text = $"{key.Name}";
+            lblKeyName.Text = key.Name;
 
             if (Device.RuntimePlatform == Device.Android) {
                 // Anúncio
