@@ -1,6 +1,5 @@
 // Stand-in for the Plugin.FilePicker package (not served here): the picker asks for a file path
-// on the console; an empty line, or a path
-// with no file, cancels.
+// on the console; an empty line, or a path with no file, cancels.
 using System;
 using System.IO;
 using System.Threading.Tasks;
